@@ -50,9 +50,9 @@ public class RuleTests : HostTest {
     }
 
     Kill(Minion(), TeamIndex.Monster); // not counted
-    Kill(Minion(), TeamIndex.Player); // counted: a miss
+    Kill(Spawn(), TeamIndex.Monster); // counted: a miss
     Assert.Empty(Droplets);
-    Kill(Spawn(), TeamIndex.Monster); // counted: guaranteed by the one miss
+    Kill(Minion(), TeamIndex.Player); // counted: guaranteed by the one miss
     Assert.Single(Droplets);
   }
 
