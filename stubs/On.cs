@@ -1,6 +1,19 @@
 // Stand-in for the game's generated On.* hook assembly (a host part, not rebuilt): each hook is an
 // event; every handler added wraps what was there before and is handed it as orig.
+using System;
 using System.Collections.Generic;
+
+namespace On {
+  internal static class HookChain {
+    /// <summary>The method with every handler around it, the last added outermost.</summary>
+    internal static TOrig Wrap<THook, TOrig>(List<THook> hooks, TOrig method, Func<THook, TOrig, TOrig> around) {
+      foreach (var hook in hooks) {
+        method = around(hook, method);
+      }
+      return method;
+    }
+  }
+}
 
 namespace On.RoR2 {
   public static class HealthComponent {
@@ -16,14 +29,8 @@ namespace On.RoR2 {
       remove => Hooks.Remove(value);
     }
 
-    /// <summary>The method with every handler around it, the last added outermost.</summary>
-    internal static orig_TakeDamageProcess Wrap(orig_TakeDamageProcess method) {
-      foreach (var hook in Hooks) {
-        var inner = method;
-        method = (self, damageInfo) => hook(inner, self, damageInfo);
-      }
-      return method;
-    }
+    internal static orig_TakeDamageProcess Wrap(orig_TakeDamageProcess method) =>
+      HookChain.Wrap(Hooks, method, (hook, inner) => (self, damageInfo) => hook(inner, self, damageInfo));
   }
 }
 
@@ -41,13 +48,7 @@ namespace On.RoR2.Artifacts {
       remove => Hooks.Remove(value);
     }
 
-    /// <summary>The method with every handler around it, the last added outermost.</summary>
-    internal static orig_OnServerCharacterDeath Wrap(orig_OnServerCharacterDeath method) {
-      foreach (var hook in Hooks) {
-        var inner = method;
-        method = damageReport => hook(inner, damageReport);
-      }
-      return method;
-    }
+    internal static orig_OnServerCharacterDeath Wrap(orig_OnServerCharacterDeath method) =>
+      HookChain.Wrap(Hooks, method, (hook, inner) => damageReport => hook(inner, damageReport));
   }
 }
