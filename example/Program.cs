@@ -9,8 +9,8 @@ using RiskOfOptions;
 using RiskOfOptions.Options;
 using RoR2;
 using RoR2.Artifacts;
+using UnityEngine;
 using UnityEngine.Networking;
-using Vector3 = UnityEngine.Vector3;
 
 // The loader: RiskOfOptions is installed, then the plug-in wakes.
 Chainloader.PluginInfos["com.rune580.riskofoptions"] = new PluginInfo();
@@ -38,7 +38,8 @@ RunArtifactManager.instance.SetArtifactEnabled(RoR2Content.Artifacts.sacrificeAr
 Stage.Begin("stage1");
 var player = CharacterBody.Spawn("Commando", TeamIndex.Player, default, 100f);
 
-foreach (var (word, index) in args.Select((word, index) => (word, index))) {
+for (var i = 0; i < args.Length; i++) {
+  var word = args[i];
   if (word == "stage") {
     run.stageClearCount++;
     Stage.Begin($"stage{run.stageClearCount + 1}");
@@ -48,7 +49,7 @@ foreach (var (word, index) in args.Select((word, index) => (word, index))) {
     Console.WriteLine($"Unknown argument '{word}', skipped.");
     continue;
   }
-  var monster = CharacterBody.Spawn(word, TeamIndex.Monster, new Vector3(10f * index, 0f, 5f), 50f);
+  var monster = CharacterBody.Spawn(word, TeamIndex.Monster, new Vector3(10f * i, 0f, 5f), 50f);
   monster.isElite = word.StartsWith("elite");
   monster.isBoss = word.EndsWith("boss");
   var before = PickupDropletController.createdDroplets.Count;
