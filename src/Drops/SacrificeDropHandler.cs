@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ExtendedSacrifice.Configuration;
 using RoR2;
-using RoR2.Artifacts;
 using UnityEngine;
 using UnityEngine.Networking;
 

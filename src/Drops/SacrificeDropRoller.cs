@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using ExtendedSacrifice.Configuration;
 using RoR2;
 using RoR2.Artifacts;
