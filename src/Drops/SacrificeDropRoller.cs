@@ -2,7 +2,6 @@ using ExtendedSacrifice.Configuration;
 using RoR2;
 using RoR2.Artifacts;
 using UnityEngine;
-using ArtifactsSacrifice = RoR2.Artifacts.SacrificeArtifactManager;
 
 namespace ExtendedSacrifice.Drops;
 
@@ -103,7 +102,7 @@ internal sealed class SacrificeDropRoller {
   /// Same drop pipeline as the vanilla handler.
   /// </summary>
   private void TryDrop(Vector3 position, Vector3 velocity) {
-    var dropTable = ArtifactsSacrifice.dropTable;
+    var dropTable = SacrificeArtifactManager.dropTable;
 
     if (!dropTable) {
       if (!_warnedMissingDropTable) {
@@ -115,7 +114,7 @@ internal sealed class SacrificeDropRoller {
 
     // Uses the vanilla manager's shared treasure RNG, so vanilla drops and these draw from one
     // sequence.
-    var pickup = dropTable.GeneratePickup(ArtifactsSacrifice.treasureRng);
+    var pickup = dropTable.GeneratePickup(SacrificeArtifactManager.treasureRng);
     if (pickup.isValid) {
       PickupDropletController.CreatePickupDroplet(pickup, position, velocity, false);
     } else if (_config.VerboseLogging.Value) {
